@@ -163,7 +163,7 @@ namespace ImageMergingLib
             // it.
             g.DrawString(m_text, m_font, fbrush, rect, m_strformat);
             //在指定位置绘制原图片 
-            g.DrawImage(m_photo, 0, m_bkheight + 1);
+            g.DrawImage(m_photo, 0, m_bkheight);
             sbrg.Dispose();
             fbrush.Dispose();
             g.Dispose();
@@ -190,7 +190,7 @@ namespace ImageMergingLib
             g.FillRectangle(sbrg, rect);
             SolidBrush fbrush = new SolidBrush(m_frecolor);
             g.DrawString(m_text, m_font, fbrush, rect, m_strformat); 
-            g.DrawImage(m_photo, m_bkheight + 1, 0);
+            g.DrawImage(m_photo, m_bkheight, 0);
             sbrg.Dispose();
             fbrush.Dispose();
             g.Dispose();
@@ -212,7 +212,7 @@ namespace ImageMergingLib
             g.DrawImage(m_photo, 0, 0);
             SolidBrush sbrg = new SolidBrush(m_bkcolor);
             SolidBrush fbrush = new SolidBrush(m_frecolor);
-            RectangleF rect = new RectangleF(m_photo.Width + 1, 0, m_bkheight, bmp.Height);
+            RectangleF rect = new RectangleF(m_photo.Width, 0, m_bkheight, bmp.Height);
             g.FillRectangle(sbrg, rect);
             g.DrawString(m_text, m_font, fbrush, rect, m_strformat); 
             sbrg.Dispose();
@@ -234,7 +234,7 @@ namespace ImageMergingLib
 
             // The photo is drawn first at the origin, and the band is then painted below it.
             g.DrawImage(m_photo, 0, 0);
-            RectangleF rect = new RectangleF(0, m_photo.Height + 1, bmp.Width, m_bkheight);
+            RectangleF rect = new RectangleF(0, m_photo.Height, bmp.Width, m_bkheight);
             SolidBrush sbrg = new SolidBrush(m_bkcolor);
             SolidBrush fbrush = new SolidBrush(m_frecolor); 
             g.FillRectangle(sbrg, rect);
@@ -318,7 +318,7 @@ namespace ImageMergingLib
                 // An EncoderParameters object has an array of EncoderParameter 
                 // objects. In this case, there is only one 
                 // EncoderParameter object in the array. 
-                EncoderParameters encoderParameters = new
+                using EncoderParameters encoderParameters = new
                 System.Drawing.Imaging.EncoderParameters(1);
 
                 // The Quality parameter takes a 64-bit value, hence the L suffix. The JPEG encoder

@@ -41,12 +41,12 @@ namespace ImageMergingLib.Tests
                 && Math.Abs(actual.B - expected.B) < 8;
         }
 
-        // The band rectangle and a photo pixel away from the one-pixel seam between them.
+        // The band rectangle and the photo pixel next to it: no gap lies between them.
         [Theory]
-        [InlineData(TextLocation.Top, 80, 100, 0, 0, 80, 40, 40, 70)]
-        [InlineData(TextLocation.Left, 120, 60, 0, 0, 40, 60, 80, 30)]
-        [InlineData(TextLocation.Right, 120, 60, 81, 0, 39, 60, 40, 30)]
-        [InlineData(TextLocation.Botton, 80, 100, 0, 61, 80, 39, 40, 30)]
+        [InlineData(TextLocation.Top, 80, 100, 0, 0, 80, 40, 40, 40)]
+        [InlineData(TextLocation.Left, 120, 60, 0, 0, 40, 60, 40, 30)]
+        [InlineData(TextLocation.Right, 120, 60, 80, 0, 40, 60, 79, 30)]
+        [InlineData(TextLocation.Botton, 80, 100, 0, 60, 80, 40, 40, 59)]
         public void Merge_BuildsBandWithTextBesidePhoto(TextLocation location, int width, int height,
                                                         int bandX, int bandY, int bandW, int bandH,
                                                         int photoX, int photoY)
@@ -65,7 +65,8 @@ namespace ImageMergingLib.Tests
 
             Bitmap bmp = merging.NewBitmap;
             Assert.Equal(new Size(width, height), bmp.Size);
-            Assert.True(Near(bmp.GetPixel(bandX + 1, bandY + 1), Color.Blue));
+            Assert.True(Near(bmp.GetPixel(bandX, bandY), Color.Blue));
+            Assert.True(Near(bmp.GetPixel(bandX + bandW - 1, bandY + bandH - 1), Color.Blue));
             Assert.True(Near(bmp.GetPixel(photoX, photoY), Color.Red));
             bool textFound = false;
             for (int x = bandX + 1; x < bandX + bandW - 1; x++)
